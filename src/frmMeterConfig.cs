@@ -11,7 +11,141 @@ namespace MeterView
 {
     public partial class frmMeterConfig : Form
     {
+        #region Fields and Constructor
+
+        private frmMain FormParent;
+        private SavedMeter saved;
+        private int meterId;
+        private int displayDP;
+
+        private string FirmwareVersion
+        {
+            get { return this.txtFirmwareRev.Text; }
+        }
+
+        public frmMeterConfig(frmMain formParent, int meterId)
+        {
+            InitializeComponent();
+            this.FormParent = formParent;
+            this.meterId = meterId;
+            this.Text = "Meter #" + meterId.ToString("00") + " Configuration";
+            this.saved = SavedMeter.Load(meterId);
+            SyncFormControlsToConfigSettings(this.saved.config);
+            if (this.saved.config.Locked == "True") { SetLocked(); }
+            else { SetUnlocked(); }
+        }
+        #endregion
+        #region Sync Functions
+
+        /// <summary>
+        /// Shows the config in the form's controls.
+        /// </summary>
+        private void SyncFormControlsToConfigSettings(Config config)
+        {
+            this.txtFirmwareRev.Text = config.FirmwareRev;
+            this.txtAnalogOutput.Text = config.OutputOption;
+            this.cbInputType.SelectedIndex = config.InputType;
+            this.cbTempSensor.SelectedIndex = config.TempSensor;
+            this.cbTemperature.SelectedIndex = config.Temperature;
+            this.cbFunctionType.SelectedIndex = config.FunctionType;
+            this.cbRA1Mode.SelectedIndex = config.RA1Mode;
+            this.cbRA2Mode.SelectedIndex = config.RA2Mode;
+            this.cbIntensity.SelectedIndex = config.Intensity;
+            this.cbDecimalI.SelectedIndex = this.cbDecimalI.Items.Count - (config.DecimalI + 1);
+            this.cbDecimalV.SelectedIndex = this.cbDecimalV.Items.Count - (config.DecimalV + 1);
+            this.cbDecimalRT.SelectedIndex = this.cbDecimalRT.Items.Count - (config.DecimalRT + 1);
+            this.cbFailSafe1.Checked = config.FailSafe1;
+            this.cbFailSafe2.Checked = config.FailSafe2;
+            this.cbRS422.Checked = config.RS422;
+            this.txtScalingCurrentInput1.Text = config.ScalingCurrentInput1;
+            this.txtScalingCurrentDisplay1.Text = config.ScalingCurrentDisplay1;
+            this.txtScalingCurrentInput2.Text = config.ScalingCurrentInput2;
+            this.txtScalingCurrentDisplay2.Text = config.ScalingCurrentDisplay2;
+            this.txtScalingVoltageInput1.Text = config.ScalingVoltageInput1;
+            this.txtScalingVoltageDisplay1.Text = config.ScalingVoltageDisplay1;
+            this.txtScalingVoltageInput2.Text = config.ScalingVoltageInput2;
+            this.txtScalingVoltageDisplay2.Text = config.ScalingVoltageDisplay2;
+            this.txtRA1SetPoint.Text = config.RA1SetPoint;
+            this.txtRA2SetPoint.Text = config.RA2SetPoint;
+            this.txtRA1Reset.Text = config.RA1Reset;
+            this.txtRA2Reset.Text = config.RA2Reset;
+            this.txtRA1Delay.Text = config.RA1Delay;
+            this.txtRA2Delay.Text = config.RA2Delay;
+            this.txtRA1OffDelay.Text = config.RA1OffDelay;
+            this.txtRA2OffDelay.Text = config.RA2OffDelay;
+            this.txtAdjust.Text = config.Adjust;
+            this.txtFilter.Text = config.Filter;
+            this.txtBypass.Text = config.Bypass;
+            this.txtTransDelay.Text = config.TransDelay;
+            this.txtCutoff.Text = config.Cutoff;
+            this.txtAnalogOutDisplay1.Text = config.AnalogOutDisplay1;
+            this.txtAnalogOutOutput1.Text = config.AnalogOutOutput1;
+            this.txtAnalogOutDisplay2.Text = config.AnalogOutDisplay2;
+            this.txtAnalogOutOutput2.Text = config.AnalogOutOutput2;
+            this.txtSensorBreak.Text = config.SensorBreak;
+        }
+
+        /// <summary>
+        /// Copies the form's controls into the config, and keeps the decimals of the selected input
+        /// in displayDP for the upload.
+        /// </summary>
+        private void SyncConfigSettingsToFormControls(Config config)
+        {
+            config.FirmwareRev = this.txtFirmwareRev.Text;
+            config.OutputOption = this.txtAnalogOutput.Text;
+            config.InputType = this.cbInputType.SelectedIndex;
+            config.TempSensor = this.cbTempSensor.SelectedIndex;
+            config.Temperature = this.cbTemperature.SelectedIndex;
+            config.FunctionType = this.cbFunctionType.SelectedIndex;
+            config.RA1Mode = this.cbRA1Mode.SelectedIndex;
+            config.RA2Mode = this.cbRA2Mode.SelectedIndex;
+            config.Intensity = this.cbIntensity.SelectedIndex;
+            config.DecimalI = this.cbDecimalI.Items.Count - (this.cbDecimalI.SelectedIndex + 1);
+            config.DecimalV = this.cbDecimalV.Items.Count - (this.cbDecimalV.SelectedIndex + 1);
+            config.DecimalRT = this.cbDecimalRT.Items.Count - (this.cbDecimalRT.SelectedIndex + 1);
+            config.FailSafe1 = this.cbFailSafe1.Checked;
+            config.FailSafe2 = this.cbFailSafe2.Checked;
+            config.RS422 = this.cbRS422.Checked;
+            config.ScalingCurrentInput1 = this.txtScalingCurrentInput1.Text;
+            config.ScalingCurrentDisplay1 = this.txtScalingCurrentDisplay1.Text;
+            config.ScalingCurrentInput2 = this.txtScalingCurrentInput2.Text;
+            config.ScalingCurrentDisplay2 = this.txtScalingCurrentDisplay2.Text;
+            config.ScalingVoltageInput1 = this.txtScalingVoltageInput1.Text;
+            config.ScalingVoltageDisplay1 = this.txtScalingVoltageDisplay1.Text;
+            config.ScalingVoltageInput2 = this.txtScalingVoltageInput2.Text;
+            config.ScalingVoltageDisplay2 = this.txtScalingVoltageDisplay2.Text;
+            config.RA1SetPoint = this.txtRA1SetPoint.Text;
+            config.RA2SetPoint = this.txtRA2SetPoint.Text;
+            config.RA1Reset = this.txtRA1Reset.Text;
+            config.RA2Reset = this.txtRA2Reset.Text;
+            config.RA1Delay = this.txtRA1Delay.Text;
+            config.RA2Delay = this.txtRA2Delay.Text;
+            config.RA1OffDelay = this.txtRA1OffDelay.Text;
+            config.RA2OffDelay = this.txtRA2OffDelay.Text;
+            config.Adjust = this.txtAdjust.Text;
+            config.Filter = this.txtFilter.Text;
+            config.Bypass = this.txtBypass.Text;
+            config.TransDelay = this.txtTransDelay.Text;
+            config.Cutoff = this.txtCutoff.Text;
+            config.AnalogOutDisplay1 = this.txtAnalogOutDisplay1.Text;
+            config.AnalogOutOutput1 = this.txtAnalogOutOutput1.Text;
+            config.AnalogOutDisplay2 = this.txtAnalogOutDisplay2.Text;
+            config.AnalogOutOutput2 = this.txtAnalogOutOutput2.Text;
+            config.SensorBreak = this.txtSensorBreak.Text;
+            switch (this.cbInputType.SelectedIndex)
+            {
+                case 0: displayDP = config.DecimalI; break;
+                case 1: displayDP = config.DecimalV; break;
+                default: displayDP = config.DecimalRT; break;
+            }
+        }
+        #endregion
         #region Exports
+
+        private void btnExport_Click(object sender, EventArgs e)
+        {
+            ExportToHTML();
+        }
 
         private void ExportToHTML()
         {
@@ -456,6 +590,18 @@ namespace MeterView
             }
             catch { return false; }
             return true;
+        }
+
+        private void UploadSettings(string address)
+        {
+            FrmProgress frmProgress = new FrmProgress();
+            frmProgress.Show(this);
+            bool done = Upload10Settings(address, frmProgress);
+            frmProgress.Close();
+            if (done)
+            {
+                MessageBox.Show("Meter settings written.", "MeterView 3", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
         }
 
         private bool Upload10Settings(string address, FrmProgress frmProgress)

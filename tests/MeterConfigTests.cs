@@ -1,0 +1,50 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace MeterView.Tests
+{
+    /// <summary>
+    /// The meter window as the program opens it (one frmMain for the whole run, so one serial
+    /// port), driven against the meter stand-in at address 01.
+    /// </summary>
+    public class MeterConfigTests
+    {
+        private static readonly frmMain main = new frmMain();
+        private readonly frmMeterConfig form = (frmMeterConfig)main.MdiChildren[0];
+
+        private T Control<T>(string name)
+        {
+            return (T)typeof(frmMeterConfig).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this.form);
+        }
+
+        private object Call(string name, params object[] args)
+        {
+            return typeof(frmMeterConfig).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(this.form, args);
+        }
+
+        public void WrittenSettingsComeBackThroughRead()
+        {
+            string[] texts = { "txtScalingCurrentInput1", "txtScalingCurrentDisplay1", "txtScalingVoltageInput1", "txtScalingVoltageInput2", "txtScalingVoltageDisplay1", "txtAdjust", "txtFilter", "txtBypass" };
+            string[] written = { "4", "20.00", "1", "10", "9.500", "-45", "12", "7" };
+            string[] combos = { "cbInputType", "cbTempSensor", "cbTemperature", "cbDecimalI", "cbDecimalV", "cbDecimalRT" };
+            int[] selected = { 3, 1, 1, 1, 0, 0 };  // RTD 392, degrees C, 2, 3 and 1 decimals
+            for (int i = 0; i < texts.Length; i++) { Control<TextBox>(texts[i]).Text = written[i]; }
+            for (int i = 0; i < combos.Length; i++) { Control<ComboBox>(combos[i]).SelectedIndex = selected[i]; }
+            Call("SyncConfigSettingsToFormControls", Control<SavedMeter>("saved").config);
+            Assert.True((bool)Call("Upload10Settings", "01", new FrmProgress()));
+
+            foreach (string name in texts) { Control<TextBox>(name).Text = "0"; }
+            foreach (string name in combos) { Control<ComboBox>(name).SelectedIndex ^= 1; }
+            Call("btnReadMeter_Click", null, EventArgs.Empty);
+
+            for (int i = 0; i < texts.Length; i++) { Assert.Equal(written[i], Control<TextBox>(texts[i]).Text); }
+            for (int i = 0; i < combos.Length; i++) { Assert.Equal(selected[i], Control<ComboBox>(combos[i]).SelectedIndex); }
+            Config saved = SavedMeter.Load(1).config;
+            Assert.Equal("-45", saved.Adjust);
+            Assert.Equal("20.00", saved.ScalingCurrentDisplay1);
+            Assert.Equal(1, saved.TempSensor);
+        }
+    }
+}
