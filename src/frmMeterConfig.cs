@@ -171,9 +171,6 @@ namespace MeterView
                 // The default name carries a timestamp down to the minute. Two exports in the same
                 // minute will propose the same name.
                 string filename = "cfg" + now.ToString("yyyyMMddHHmm") + ".htm";
-                // This is the full desktop path, and only it is written into the report header.
-                // The actual save location may differ.
-                string fullName = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop), filename);  //use Combine method so it always inserts in middle
                 this.saveFileDialog1.Filter = "HTML file (*.htm)|*.htm*|All files (*.*)|*.*";
                 this.saveFileDialog1.FilterIndex = 0;
                 this.saveFileDialog1.DefaultExt = "htm";
@@ -185,11 +182,10 @@ namespace MeterView
                 FileStream fs;
                 try
                 {
-                    // This checks the bare default name relative to the working directory, not the
-                    // path chosen in the dialog. FileMode.Create truncates the chosen file anyway.
-                    if (File.Exists(filename))
+                    // An existing file at the path chosen in the dialog is replaced.
+                    if (File.Exists(saveFileDialog1.FileName))
                     {
-                        File.Delete(filename);
+                        File.Delete(saveFileDialog1.FileName);
                     }
                     fs = new FileStream(saveFileDialog1.FileName, FileMode.Create);
                 }
@@ -203,7 +199,7 @@ namespace MeterView
                 {
                     string header = "<h1><center>" + Properties.Settings.Default.CompanyModelName + " Configuration File</center></h1>";
                     writer.WriteLine(header);
-                    writer.WriteLine("<FONT SIZE = 4><center><table border=0><tr><td width=350 nowrap=\"nowrap\"><b>Filename:</b> " + fullName + "</td>");
+                    writer.WriteLine("<FONT SIZE = 4><center><table border=0><tr><td width=350 nowrap=\"nowrap\"><b>Filename:</b> " + saveFileDialog1.FileName + "</td>");
                     string dateString = "yyyy-MM-dd hh:mm:ss";
                     string bigSP = "&nbsp";
                     string threeSP = "&nbsp&nbsp&nbsp";
@@ -236,7 +232,7 @@ namespace MeterView
                         }
                         else { writer.WriteLine("<td><center><TS>100 ohm RTD, 392<TSEND></center></td>"); }
                     }
-                    if (cbTempSensor.SelectedIndex == 3)
+                    else if (cbTempSensor.SelectedIndex == 3)
                     {
                         writer.WriteLine("<td><center><TS>Type T, 0.1 deg<TSEND></center></td>");
                     }
@@ -506,7 +502,7 @@ namespace MeterView
             if (DialogResult.Yes != MessageBox.Show("Overwrite current meter settings?", "MeterView 3", MessageBoxButtons.YesNo, MessageBoxIcon.Question)) { return; }
             if (!GetLockoutPassword(this.saved.settings.MeterAddress, ref pwd)) { return; }
             // A locked meter has to be unlocked before settings can be written. A cancelled
-            // password dialog still falls through to the write.
+            // password dialog stops the write.
             if (pwd != "0000")
             { // unlock
                 frmPwd frmPassword = new frmPwd(false);
@@ -525,6 +521,7 @@ namespace MeterView
                     MVLogWriter.LogEvent("Meter #" + meterId.ToString("00") + " unlocked", false);
                     SetUnlocked();
                 }
+                else { return; }
             }
             // write settings
             SyncConfigSettingsToFormControls(this.saved.config);
@@ -573,8 +570,8 @@ namespace MeterView
         }
 
         /// <summary>
-        /// Tries the command at most twice, retrying only on an empty reply. It returns false only
-        /// if QueryMeter throws. Two empty replies still return true.
+        /// Tries the command at most twice, retrying only on an empty reply. It returns false if
+        /// QueryMeter throws or both replies were empty.
         /// </summary>
         public bool Upload(string functionCode, string address, string value)
         {
@@ -589,7 +586,7 @@ namespace MeterView
                 }
             }
             catch { return false; }
-            return true;
+            return attempt < 2;
         }
 
         private void UploadSettings(string address)
