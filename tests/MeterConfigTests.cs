@@ -46,5 +46,35 @@ namespace MeterView.Tests
             Assert.Equal("20.00", saved.ScalingCurrentDisplay1);
             Assert.Equal(1, saved.TempSensor);
         }
+
+        public void LockAndUnlock()
+        {
+            string pwd = string.Empty;
+            Assert.True(this.form.Upload("21", "01", "1234"));
+            Assert.True(this.form.GetLockoutPassword("01", ref pwd));
+            Assert.Equal("1234", pwd);
+            Assert.Equal("True", SavedMeter.Load(1).config.Locked);
+            Assert.False(this.form.Upload("22", "01", "+000012"));
+
+            Assert.True(this.form.Upload("21", "01", "0000"));
+            Assert.True(this.form.GetLockoutPassword("01", ref pwd));
+            Assert.Equal("0000", pwd);
+            Assert.Equal("False", SavedMeter.Load(1).config.Locked);
+        }
+
+        public void AnalogOutputFieldsFollowTheInstalledOption()
+        {
+            string[] fields = { "txtAnalogOutDisplay1", "txtAnalogOutDisplay2", "txtAnalogOutOutput1", "txtAnalogOutOutput2", "txtSensorBreak" };
+            Control<TextBox>("txtAnalogOutput").Text = "Installed";
+            foreach (string name in fields) { Assert.True(Control<TextBox>(name).Enabled, name); }
+            Control<TextBox>("txtAnalogOutput").Text = "Not installed";
+            foreach (string name in fields) { Assert.False(Control<TextBox>(name).Enabled, name); }
+        }
+
+        public void MeterAtAnotherAddressDoesNotAnswer()
+        {
+            Assert.False(main.TelnodorComm.TestRead("02"));
+            Assert.False(this.form.Upload("20", "02", "1100"));
+        }
     }
 }
