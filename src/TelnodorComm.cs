@@ -89,15 +89,15 @@ namespace MeterView
             return block;
         }
 
+        private static short Word(byte[] block, int offset)
+        {
+            return (short)((block[offset] << 8) | block[offset + 1]);
+        }
+
         private static int DecimalsOf(int inputWord)
         {
-            switch ((inputWord >> 4) & 7)
-            {
-                case 1: return 1;
-                case 2: return 2;
-                case 3: return 3;
-                default: return 0;
-            }
+            int code = (inputWord >> 4) & 7;
+            return code <= 3 ? code : 0;
         }
 
         private static string InputPoint(byte[] block, int offset)
@@ -128,7 +128,7 @@ namespace MeterView
             config.OutputOption = info[1] == 0 ? "Not installed" : "Installed";
             config.Locked = (info[5] | info[6] | info[7] | info[8]) != 0 ? "True" : "False";
 
-            int inputWord = (input[0] << 8) | input[1];
+            int inputWord = Word(input, 0);
             switch (input[0])
             {
                 case 0x11: config.InputType = 0; break;
@@ -141,11 +141,11 @@ namespace MeterView
             int sensor = inputWord & 0x0F;
             if (config.InputType == 3) { config.TempSensor = sensor == 6 ? 1 : 0; }
             else { config.TempSensor = sensor; }
-            config.DecimalI = DecimalsOf((input[2] << 8) | input[3]);
-            config.DecimalV = DecimalsOf((input[4] << 8) | input[5]);
-            config.Filter = ((short)((input[6] << 8) | input[7])).ToString();
-            config.Bypass = ((short)((input[8] << 8) | input[9])).ToString();
-            config.Adjust = ((short)((input[10] << 8) | input[11])).ToString();
+            config.DecimalI = DecimalsOf(Word(input, 2));
+            config.DecimalV = DecimalsOf(Word(input, 4));
+            config.Filter = Word(input, 6).ToString();
+            config.Bypass = Word(input, 8).ToString();
+            config.Adjust = Word(input, 10).ToString();
 
             config.ScalingCurrentInput1 = InputPoint(current, 0);
             config.ScalingCurrentDisplay1 = DisplayValue(current, 8, config.DecimalI);
