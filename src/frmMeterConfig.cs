@@ -200,7 +200,7 @@ namespace MeterView
                     string header = "<h1><center>" + Properties.Settings.Default.CompanyModelName + " Configuration File</center></h1>";
                     writer.WriteLine(header);
                     writer.WriteLine("<FONT SIZE = 4><center><table border=0><tr><td width=350 nowrap=\"nowrap\"><b>Filename:</b> " + saveFileDialog1.FileName + "</td>");
-                    string dateString = "yyyy-MM-dd hh:mm:ss";
+                    string dateString = "yyyy-MM-dd HH:mm:ss";
                     string bigSP = "&nbsp";
                     string threeSP = "&nbsp&nbsp&nbsp";
                     string tabSP = "&nbsp&nbsp&nbsp&nbsp";
@@ -366,6 +366,7 @@ namespace MeterView
         }
         private void SetLocked()
         {
+            this.picImageLock.Image?.Dispose();
             this.picImageLock.Image = new Bitmap(Assembly.GetEntryAssembly().GetManifestResourceStream("MeterView.Resources.locked.png"));
             // Saves only when the flag changes, which avoids a file write on every lock check.
             if (this.saved.config.Locked != "True")
@@ -376,6 +377,7 @@ namespace MeterView
         }
         private void SetUnlocked()
         {
+            this.picImageLock.Image?.Dispose();
             this.picImageLock.Image = new Bitmap(Assembly.GetEntryAssembly().GetManifestResourceStream("MeterView.Resources.unlocked.png"));
             if (this.saved.config.Locked != "False")
             {
@@ -599,6 +601,7 @@ namespace MeterView
             {
                 MessageBox.Show("Meter settings written.", "MeterView 3", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
+            else { MessageBox.Show("Communication failure! Meter settings were not all written.", "MeterView 3", MessageBoxButtons.OK, MessageBoxIcon.Error); }
         }
 
         private bool Upload10Settings(string address, FrmProgress frmProgress)
@@ -618,14 +621,13 @@ namespace MeterView
             // The input block is 9 + 3 + 4 = 16 bits, which Bin2Hex turns into four hex digits.
             value += "0100"; // 0-20mA input
             value = MVHelper.Bin2Hex(value);
-            // Upload return values are ignored throughout this sequence, so a failed step does not
-            // stop later steps, and the method still returns true.
-            Upload("20", address, value);
+            // A step that the meter does not answer stops the sequence, and the method returns false.
+            if (!Upload("20", address, value)) { return false; }
             frmProgress.CompleteStep(1);
 
             // Quick Start has to precede the calibration writes that follow. The meter is expected
             // to reject calibration changes without it.
-            Upload("32", address, ""); // Quick Start (Needed before making calibration changes)
+            if (!Upload("32", address, "")) { return false; } // Quick Start (Needed before making calibration changes)
             frmProgress.CompleteStep(1);
 
             // The display value has its decimal point moved to position 0 before hex formatting,
@@ -640,17 +642,16 @@ namespace MeterView
             // in each half. For example, display value 0x1234 becomes "1234" then "12341234", and
             // "34123412" is what is sent.
             value = value.Substring(2, 2) + value.Substring(0, 2) + value.Substring(value.Length - 2, 2) + value.Substring(4, 2);
-            Upload("EF", address, "38" + value);  // Program display value for 20mA
+            if (!Upload("EF", address, "38" + value)) { return false; }  // Program display value for 20mA
             frmProgress.CompleteStep(1);
 
             // The prefix is hex 48, which formats as "30". The input text is scaled by 100 before
-            // float conversion, so "4" is sent as 400. Convert.ToInt32 throws if the text is not a
-            // whole number.
-            value = string.Format("{0:X}", 48) + MVHelper.FloatToHex(100 * Convert.ToInt32(this.txtScalingCurrentInput1.Text));  // Input value
-            Upload("EF", address, value);
+            // float conversion, so "4" is sent as 400 and "4.5" as 450.
+            value = string.Format("{0:X}", 48) + MVHelper.FloatToHex(100 * Convert.ToSingle(this.txtScalingCurrentInput1.Text, System.Globalization.CultureInfo.InvariantCulture));  // Input value
+            if (!Upload("EF", address, value)) { return false; }
             frmProgress.CompleteStep(1);
 
-            Upload("EF", address, "I");  // Storing cal parameters to EEPROM
+            if (!Upload("EF", address, "I")) { return false; }  // Storing cal parameters to EEPROM
             frmProgress.CompleteStep(1);
             // The pause gives the meter time to finish its EEPROM store before the next command
             // arrives.
@@ -665,33 +666,33 @@ namespace MeterView
             else if (tempDP == 0) { value += "110"; }
             value += "0100";
             value = MVHelper.Bin2Hex(value);
-            Upload("20", address, value);
+            if (!Upload("20", address, value)) { return false; }
             frmProgress.CompleteStep(1);
 
-            Upload("32", address, ""); // Quick Start  (Needed before making calibration changes)
+            if (!Upload("32", address, "")) { return false; } // Quick Start  (Needed before making calibration changes)
             frmProgress.CompleteStep(1);
 
             value = "0000" + string.Format("{0:X}", MVHelper.MoveDecimalPoint(this.txtScalingVoltageDisplay1.Text, 0));  // Convert display value
             value = value.Substring(value.Length - 4, 4);
             value = value + value.Substring(value.Length - 4, 4);
             value = value.Substring(2, 2) + value.Substring(0, 2) + value.Substring(value.Length - 2, 2) + value.Substring(4, 2);
-            Upload("EF", address, "48" + value);  // Program display value for 10V
+            if (!Upload("EF", address, "48" + value)) { return false; }  // Program display value for 10V
             frmProgress.CompleteStep(1);
 
             // The prefix is hex 64, "40", for the 0V input point. It follows the same scaling by
             // 100 as the current input.
-            value = string.Format("{0:X}", 64) + MVHelper.FloatToHex(100 * Convert.ToInt32(this.txtScalingVoltageInput1.Text));  // Input value for 0V
-            Upload("EF", address, value);
+            value = string.Format("{0:X}", 64) + MVHelper.FloatToHex(100 * Convert.ToSingle(this.txtScalingVoltageInput1.Text, System.Globalization.CultureInfo.InvariantCulture));  // Input value for 0V
+            if (!Upload("EF", address, value)) { return false; }
             frmProgress.CompleteStep(1);
 
             // The prefix is hex 68, "44", for the 10V input point.
-            value = string.Format("{0:X}", 68) + MVHelper.FloatToHex(100 * Convert.ToInt32(this.txtScalingVoltageInput2.Text));  // Input value for 10V
-            Upload("EF", address, value);
+            value = string.Format("{0:X}", 68) + MVHelper.FloatToHex(100 * Convert.ToSingle(this.txtScalingVoltageInput2.Text, System.Globalization.CultureInfo.InvariantCulture));  // Input value for 10V
+            if (!Upload("EF", address, value)) { return false; }
             frmProgress.CompleteStep(1);
 
             this.txtScalingVoltageInput2.Text = this.txtScalingVoltageInput2.Text;
 
-            Upload("33", address, "V");  // Storing cal parameters to EEPROM
+            if (!Upload("33", address, "V")) { return false; }  // Storing cal parameters to EEPROM
             frmProgress.CompleteStep(1);
             System.Threading.Thread.Sleep(500);
 
@@ -728,26 +729,25 @@ namespace MeterView
                 else if (this.cbTempSensor.SelectedIndex == 4) { value += "0100"; }
             }
             value = MVHelper.Bin2Hex(value);
-            Upload("20", address, value);
+            if (!Upload("20", address, value)) { return false; }
             frmProgress.CompleteStep(1);
 
-            Upload("32", address, "");  // Quick Start  (Needed before making changes to adjust, filter or bypass)
+            if (!Upload("32", address, "")) { return false; }  // Quick Start  (Needed before making changes to adjust, filter or bypass)
             frmProgress.CompleteStep(1);
 
-            // The sign comes from the raw text, and the magnitude comes from the value with its
-            // decimal point moved. The result is a sign, "000", and at least three digits, for
-            // example "-000045".
-            if (Convert.ToInt32(this.txtAdjust.Text) < 0) { value = "-000" + string.Format("{0:000}", Math.Abs(Convert.ToInt32(MVHelper.MoveDecimalPoint(this.txtAdjust.Text, 0)))); }
+            // The sign and the magnitude come from the value with its decimal point moved. The result
+            // is a sign, "000", and at least three digits, for example "-000045".
+            if (MVHelper.MoveDecimalPoint(this.txtAdjust.Text, 0) < 0) { value = "-000" + string.Format("{0:000}", Math.Abs(Convert.ToInt32(MVHelper.MoveDecimalPoint(this.txtAdjust.Text, 0)))); }
             else { value = "+000" + string.Format("{0:000}", Math.Abs(Convert.ToInt32(MVHelper.MoveDecimalPoint(this.txtAdjust.Text, 0)))); }
-            Upload("24", address, value);  // Adjust (Min:-99, Max:999)
+            if (!Upload("24", address, value)) { return false; }  // Adjust (Min:-99, Max:999)
             frmProgress.CompleteStep(1);
 
             value = "+000" + string.Format("{0:000}", Math.Abs(Convert.ToInt32(MVHelper.MoveDecimalPoint(this.txtFilter.Text, 0))));
-            Upload("22", address, value);  // Filter (Min:+0, Max:9999)
+            if (!Upload("22", address, value)) { return false; }  // Filter (Min:+0, Max:9999)
             frmProgress.CompleteStep(1);
 
             value = "+000" + string.Format("{0:000}", Math.Abs(Convert.ToInt32(MVHelper.MoveDecimalPoint(this.txtBypass.Text, 0))));
-            Upload("23", address, value);  // Bypass (Min:+0, Max:9999)
+            if (!Upload("23", address, value)) { return false; }  // Bypass (Min:+0, Max:9999)
             frmProgress.CompleteStep(1);
 
             return true;

@@ -27,7 +27,7 @@ namespace MeterView.Tests
         public void WrittenSettingsComeBackThroughRead()
         {
             string[] texts = { "txtScalingCurrentInput1", "txtScalingCurrentDisplay1", "txtScalingVoltageInput1", "txtScalingVoltageInput2", "txtScalingVoltageDisplay1", "txtAdjust", "txtFilter", "txtBypass" };
-            string[] written = { "4", "20.00", "1", "10", "9.500", "-45", "12", "7" };
+            string[] written = { "4.5", "20.00", "1", "10", "9.500", "-45", "12", "7" };
             string[] combos = { "cbInputType", "cbTempSensor", "cbTemperature", "cbDecimalI", "cbDecimalV", "cbDecimalRT" };
             int[] selected = { 3, 1, 1, 1, 0, 0 };  // RTD 392, degrees C, 2, 3 and 1 decimals
             for (int i = 0; i < texts.Length; i++) { Control<TextBox>(texts[i]).Text = written[i]; }
@@ -45,6 +45,11 @@ namespace MeterView.Tests
             Assert.Equal("-45", saved.Adjust);
             Assert.Equal("20.00", saved.ScalingCurrentDisplay1);
             Assert.Equal(1, saved.TempSensor);
+
+            Control<TextBox>("txtAdjust").Text = "-4.5";
+            Assert.True((bool)Call("Upload10Settings", "01", new FrmProgress()));
+            Call("btnReadMeter_Click", null, EventArgs.Empty);
+            Assert.Equal("-45", Control<TextBox>("txtAdjust").Text);
         }
 
         public void LockAndUnlock()
@@ -55,6 +60,7 @@ namespace MeterView.Tests
             Assert.Equal("1234", pwd);
             Assert.Equal("True", SavedMeter.Load(1).config.Locked);
             Assert.False(this.form.Upload("22", "01", "+000012"));
+            Assert.False((bool)Call("Upload10Settings", "01", new FrmProgress()));
 
             Assert.True(this.form.Upload("21", "01", "0000"));
             Assert.True(this.form.GetLockoutPassword("01", ref pwd));
