@@ -2,9 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Windows.Forms;
-using System.Threading;
 using System.Web.UI;  //added reference from moved htmltextwriter class to web namespace
 
 namespace MeterView
@@ -191,7 +189,7 @@ namespace MeterView
                 }
                 catch (Exception ex)
                 {
-                    MVLogWriter.LogEvent("File I/O Exception in CreateConfigFile: " + ex.Message.ToString(), false);
+                    MVLogWriter.LogEvent("File I/O Exception in CreateConfigFile: " + ex.Message, false);
                     MessageBox.Show("A valid config file name is required. Please try again.", global::MeterView.Properties.Settings.Default.CompanyProgramName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
@@ -244,7 +242,7 @@ namespace MeterView
                     else { writer.WriteLine("<td><center><FC>degrees C<FCEND></center></td></tr></table><br>"); }
                     writer.WriteLine("<center><table border = 0><tr>");
                     //if firmware version is 2.5 or higher, draw function type box
-                    if (Convert.ToDouble(Convert.ToSingle(txtFirmwareRev.Text)) >= 2.5)
+                    if (Convert.ToDouble(FirmwareVersion) >= 2.5)
                     {
                         writer.WriteLine("<td><table border=1><tr><th nowrap=\"nowrap\" COLSPAN=1>Function Type</th></tr>");
                         writer.WriteLine("<tr><td><center><FUNCTIONTYPE>" + this.cbFunctionType.SelectedItem + "<FUNCTIONTYPEEND></center></td></tr></table>");
@@ -689,8 +687,6 @@ namespace MeterView
             value = string.Format("{0:X}", 68) + MVHelper.FloatToHex(100 * Convert.ToSingle(this.txtScalingVoltageInput2.Text, System.Globalization.CultureInfo.InvariantCulture));  // Input value for 10V
             if (!Upload("EF", address, value)) { return false; }
             frmProgress.CompleteStep(1);
-
-            this.txtScalingVoltageInput2.Text = this.txtScalingVoltageInput2.Text;
 
             if (!Upload("33", address, "V")) { return false; }  // Storing cal parameters to EEPROM
             frmProgress.CompleteStep(1);
