@@ -70,7 +70,7 @@ namespace MeterView
             table = this.AddGroup("Output option and analog output");
             this.txtAnalogOutput = this.AddTextBox(table, "Output option installed");
             this.txtAnalogOutput.ReadOnly = true;
-            this.txtAnalogOutput.TextChanged += new System.EventHandler(this.cbInstalledOption_SelectedIndexChanged);
+            this.txtAnalogOutput.TextChanged += new System.EventHandler(this.txtAnalogOutput_TextChanged);
             this.txtAnalogOutDisplay1 = this.AddTextBox(table, "Display 1");
             this.txtAnalogOutOutput1 = this.AddTextBox(table, "Output 1");
             this.txtAnalogOutDisplay2 = this.AddTextBox(table, "Display 2");

@@ -547,7 +547,7 @@ namespace MeterView
         #endregion
         #region Upload Functions
 
-        private void cbInstalledOption_SelectedIndexChanged(object sender, EventArgs e)
+        private void txtAnalogOutput_TextChanged(object sender, EventArgs e)
         {
             // The analog output fields are usable only when an output option is reported as
             // installed.
